@@ -125,7 +125,7 @@ public class Movement : IMove
         }
 
         // Apply acceleration or deceleration
-        float rate = TargetVelocity.magnitude > 0 ? (1f / Acceleration) : (1f / Deceleration);
+        float rate = TargetVelocity.magnitude > 0 ? Acceleration : Deceleration;
         CurrentVelocity = Vector2.Lerp(CurrentVelocity, TargetVelocity, rate * Time.deltaTime);
 
         IsMoving = hasInput;

@@ -67,7 +67,7 @@ namespace UnityWrappers.GameMechanics.AI
             }
             
             _movement = new Movement(
-                walkSpeed: _walkSpeed,
+                speed: _walkSpeed,
                 runSpeed: _chaseSpeed,
                 acceleration: _acceleration,
                 deceleration: _deceleration
