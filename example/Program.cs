@@ -106,15 +106,17 @@ namespace Example
         /// </summary>
         static bool Pointer<T>(string text, Action<T> send) where T : class
         {
-            var target = Host.Objects.FirstOrDefault(g => g.activeInHierarchy &&
-                (g.name == text || g.GetComponent<TextMeshProUGUI>()?.text == text));
-            for (var t = target?.transform; t != null; t = t.parent)
+            foreach (var target in Host.Objects.Where(g => g.activeInHierarchy &&
+                (g.name == text || g.GetComponent<TextMeshProUGUI>()?.text == text)))
             {
-                var handler = t.GetComponent<T>();
-                if (handler != null)
+                for (var t = target.transform; t != null; t = t.parent)
                 {
-                    send(handler);
-                    return true;
+                    var handler = t.GetComponent<T>();
+                    if (handler != null)
+                    {
+                        send(handler);
+                        return true;
+                    }
                 }
             }
             Console.WriteLine($"nothing to {typeof(T).Name.Replace("IPointer", "").Replace("Handler", "").ToLower()} named \"{text}\"");
@@ -129,10 +131,14 @@ namespace Example
             {
                 var sprite = go.GetComponent<SpriteRenderer>();
                 if (sprite != null && sprite.enabled && sprite.sprite != null)
-                    Console.WriteLine($"  sprite {go.name} at {(Vector2)go.transform.position} scale {go.transform.localScale.x:F0}");
+                    Console.WriteLine($"  sprite {go.name} at {(Vector2)go.transform.position} scale {go.transform.localScale.x:F0}" +
+                        (go.transform.rotation.y != 0f ? $" rotation {go.transform.rotation}" : ""));
                 var text = go.GetComponent<TextMeshProUGUI>();
                 if (text != null && !string.IsNullOrEmpty(text.text))
                     Console.WriteLine($"  text {go.name}: \"{text.text}\"");
+                var audio = go.GetComponent<AudioSource>();
+                if (audio != null)
+                    Console.WriteLine($"  music {audio.clip?.name}: {(audio.isPlaying ? "playing" : "stopped")}, loop {audio.loop}, volume {audio.volume.ToString("F2", CultureInfo.InvariantCulture)}");
                 if (go.GetComponent<UIBarScaler>() != null)
                     Console.WriteLine($"  bar {go.name}: width {((RectTransform)go.transform).rect.width.ToString("F1", CultureInfo.InvariantCulture)}");
             }

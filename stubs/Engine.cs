@@ -233,6 +233,7 @@ namespace UnityEngine
                 {
                     foreach (var g in all.Where(g => g.activeInHierarchy)) Deactivate(g);
                     foreach (var c in all.SelectMany(g => g.Components).Where(c => c._awoken).ToList()) Send(c, "OnDestroy");
+                    Physics2D.Forget(all.SelectMany(g => g.Components).OfType<Collider2D>().ToList());
                 }
                 go.transform.SetParent(null, false);
                 foreach (var g in all)

@@ -193,6 +193,21 @@ namespace UnityEngine
             _contacts.UnionWith(now);
         }
 
+        /// <summary>A destroyed collider's contacts end with exit messages to both sides, as they do in the engine.</summary>
+        internal static void Forget(List<Collider2D> gone)
+        {
+            foreach (var pair in _contacts.Where(p => gone.Contains(p.Item1) || gone.Contains(p.Item2)).ToList())
+            {
+                _contacts.Remove(pair);
+                var (a, b) = pair;
+                if (a.isTrigger || b.isTrigger)
+                {
+                    SendAll(a, "OnTriggerExit2D", b);
+                    SendAll(b, "OnTriggerExit2D", a);
+                }
+            }
+        }
+
         static void SendAll(Collider2D target, string message, object arg)
         {
             if (target._destroyed) return;

@@ -256,6 +256,11 @@ namespace UnityWrappers.GameMechanics.AI
             if (!_isPatrolling || _isPaused || _isWaitingForFlip)
                 return;
             
+            // A stop after a chase or an attack cleared the heading; resume to the right, as
+            // StartPatrol does.
+            if (_currentDirection == Vector2.zero)
+                SetMoveDirection(Vector2.right);
+            
             bool boundaryReached = false;
             
             // The boundary counts only in the direction of travel, so an enemy already past a
