@@ -102,6 +102,7 @@ namespace UnityEngine
         internal static void Deactivate(GameObject go)
         {
             if (Loading || Root(go)._isPrefab) return;
+            foreach (var co in Coroutines.Where(co => co.Owner.gameObject == go)) co.Done = true;
             foreach (var c in go.Components.ToList())
                 if (c._awoken && Enabled(c)) Send(c, "OnDisable");
         }

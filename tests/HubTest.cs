@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Core.Services;
 using Example;
 using UnityEngine;
@@ -42,16 +41,6 @@ namespace Game.Tests
         protected static T Get<T>(string name) => Find(name).GetComponent<T>();
 
         protected static float PlayerX => Find("Player").transform.position.x;
-
-        protected static object Field(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null) return info.GetValue(target);
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
 
         protected static void Press(string name)
         {
