@@ -69,7 +69,11 @@ namespace Game.Tests
             var body = bullet.GetComponent<Rigidbody2D>();
             // A full charge has no spread left, so the shot flies straight.
             Assert.Equal(new Vector2(5f, 0f), body.velocity);
-            Host.Frames(60);
+            Input.SetButton("Fire2", true);
+            Host.Frames(20);
+            Input.SetButton("Fire2", false);
+            Assert.Equal(2, Log.ToString().Split("Started aiming").Length);
+            Host.Frames(40);
             Assert.Equal(50f, enemy.CurrentHealth);
             Assert.DoesNotContain(Host.Objects, g => g.name == "Bullet(Clone)");
 
