@@ -67,9 +67,14 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                var inner = e.InnerException;
-                Debug.LogError($"{inner.GetType().Name}: {inner.Message}\n{inner.StackTrace?.Split('\n').FirstOrDefault()?.Trim()}");
+                LogException(e.InnerException);
             }
+        }
+
+        /// <summary>Logged as the engine logs a script's exception: its type, message and first stack line.</summary>
+        static void LogException(Exception e)
+        {
+            Debug.LogError($"{e.GetType().Name}: {e.Message}\n{e.StackTrace?.Split('\n').FirstOrDefault()?.Trim()}");
         }
 
         static bool Enabled(Component c) => !(c is Behaviour b) || b.enabled;
@@ -116,7 +121,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogError($"{e.GetType().Name}: {e.Message}\n{e.StackTrace?.Split('\n').FirstOrDefault()?.Trim()}");
+                LogException(e);
                 more = false;
             }
             if (!more)
@@ -192,7 +197,7 @@ namespace UnityEngine
                 }
                 catch (TargetInvocationException e)
                 {
-                    Debug.LogError($"{e.InnerException.GetType().Name}: {e.InnerException.Message}");
+                    LogException(e.InnerException);
                 }
             }
 
@@ -294,14 +299,7 @@ namespace UnityEngine
         internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
             var map = new Dictionary<Object, Object>();
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                var copy = (T)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
 
             bool wasLoading = Loading;
             Loading = true;
@@ -384,7 +382,7 @@ namespace UnityEngine
             }
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum) return value;
-            if (type.IsDefined(typeof(SerializableAttribute)) && !type.IsPrimitive)
+            if (type.IsDefined(typeof(SerializableAttribute)))
             {
                 var copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
                 CopyFields(value, copy, map);

@@ -109,11 +109,9 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
-            if (!Engine.Loading && !_isPrefabRoot() && activeInHierarchy) Engine.Wake(c);
+            if (!Engine.Loading && !Engine.Root(this)._isPrefab && activeInHierarchy) Engine.Wake(c);
             return c;
         }
-
-        bool _isPrefabRoot() => Engine.Root(this)._isPrefab;
 
         public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => Components.FirstOrDefault(type.IsInstanceOfType);

@@ -11,14 +11,13 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public float gravityScale = 1f;
-        public float mass = 1f;
         /// <summary>Linear damping after each step; the stand-in has no ground to slow a body.</summary>
         public float drag;
         [NonSerialized] internal Vector2? _moveTo;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
+            velocity += mode == ForceMode2D.Impulse ? force : force * Time.fixedDeltaTime;
         }
 
         /// <summary>Applied at the next physics step.</summary>
@@ -151,6 +150,7 @@ namespace UnityEngine
             }
 
             var colliders = Colliders().ToList();
+            var bodies = colliders.Select(c => c.Body).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -158,8 +158,8 @@ namespace UnityEngine
                 {
                     var a = colliders[i];
                     var b = colliders[j];
-                    var bodyA = a.Body;
-                    var bodyB = b.Body;
+                    var bodyA = bodies[i];
+                    var bodyB = bodies[j];
                     if ((bodyA == null && bodyB == null) || (bodyA != null && bodyA == bodyB) || _ignored.Contains((a, b))) continue;
                     if (Touch(a, b)) now.Add((a, b));
                 }
