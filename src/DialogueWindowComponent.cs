@@ -52,6 +52,8 @@ public class DialogueWindowComponent : MonoBehaviour
         // Nodes with choices advance only through MakeChoice, so a click or the auto-continue
         // cannot skip past a choice.
         if (currentNode.choices != null && currentNode.choices.Count > 0) return;
+        // A click stops this node's auto-continue, so it cannot later skip the next node.
+        StopAllCoroutines();
 
         currentNode.onNodeEnd?.onTrigger?.Invoke();
 

@@ -59,7 +59,23 @@ namespace Game.Tests
         {
             LoadHub();
             var enemy = Get<Combatant>("Enemy");
-            Host.Frames(30);
+            // Dashing back through the player's own shot neither hurts nor stops it.
+            Input.SetButton("Fire2", true);
+            Host.Frames(61);
+            Input.SetButton("Fire2", false);
+            Host.Frames(40);
+            Input.SetAxis("Horizontal", -1f);
+            Host.Frames(2);
+            Press("Dash");
+            Input.SetAxis("Horizontal", 0f);
+            Host.Frames(20);
+            Assert.True(PlayerX > 4f);
+            Assert.True(Find("Bullet(Clone)").transform.position.x > PlayerX);
+            Assert.Equal(100f, Get<Combatant>("Player").CurrentHealth);
+            Assert.DoesNotContain("УКЛОНИЛСЯ", Log.ToString());
+            Host.Frames(150);
+            Assert.DoesNotContain(Host.Objects, g => g.name == "Bullet(Clone)");
+
             PlaceBeside("Enemy", -3f);
             Input.SetButton("Fire2", true);
             Host.Frames(61);
@@ -72,7 +88,7 @@ namespace Game.Tests
             Input.SetButton("Fire2", true);
             Host.Frames(20);
             Input.SetButton("Fire2", false);
-            Assert.Equal(2, Log.ToString().Split("Started aiming").Length);
+            Assert.Equal(3, Log.ToString().Split("Started aiming").Length);
             Host.Frames(40);
             Assert.Equal(50f, enemy.CurrentHealth);
             Assert.DoesNotContain(Host.Objects, g => g.name == "Bullet(Clone)");

@@ -33,7 +33,12 @@ namespace Game.Tests
             Assert.StartsWith("Hel", Text("Line"));
             Assert.NotEqual("Hello, traveller.", Text("Line"));
 
-            Host.Frames(160);
+            // The window's Next button goes on before the auto-continue would, but not past a choice.
+            Get<Button>("Next").OnPointerClick(null);
+            Host.Frames(84);
+            Assert.Equal("Need a way out?", Text("Line"));
+            Get<Button>("Next").OnPointerClick(null);
+            Host.Frames(1);
             Assert.Equal("Need a way out?", Text("Line"));
             Assert.NotNull(Choice("Yes"));
             Assert.NotNull(Choice("No"));

@@ -21,8 +21,9 @@ namespace Game.Tests
         [Fact]
         public void LightZoneRumblesAndColoursTheDualSenseAndLeavingResetsIt()
         {
-            LoadHub();
+            // The pad is plugged in before the hub starts.
             var pad = InputSystem.AddDevice<DualSenseGamepadHID>();
+            LoadHub();
             Assert.Equal(ControlDevicesEnum.PS5, GamepadService.CurrentDevice);
 
             PlacePlayer(10.5f);

@@ -51,6 +51,8 @@ namespace Core.Devices
         {
             _coroutineRunner = coroutineRunner;
             InputSystem.onDeviceChange += OnDeviceChange;
+            DetectCurrentDevice();
+            UpdateDualSenseReference();
         }
 
         private void OnDeviceChange(InputDevice device, InputDeviceChange change)

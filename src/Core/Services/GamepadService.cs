@@ -57,8 +57,9 @@ namespace Core.Services
             _vibration = _detector as IGamepadVibration;
             _dualsense = _detector as IDualSenseFeatures;
 
-            // CurrentDevice changes only through this event, which fires only on an actual change.
-            // It stays PC until the first device event arrives.
+            // CurrentDevice starts from the pad found at creation, then changes through this event,
+            // which fires only on an actual change.
+            CurrentDevice = _detector.CurrentDevice;
             _detector.OnDeviceChanged += device =>
             {
                 CurrentDevice = device;

@@ -23,13 +23,6 @@ namespace UnityWrappers.GameMechanics.Combat
         void Awake()
         {
             _bulletCollider = GetComponent<Collider2D>();
-            // ParentObj is read in Awake, so it only takes effect if already set by then;
-            // assigning it after the bullet is created leaves the parent collider unknown and the
-            // shooter is not ignored.
-            if (ParentObj != null)
-            {
-                _parentCollider = ParentObj.GetComponent<Collider2D>();
-            }
             
             // Отключаем коллайдер в начале
             if (_bulletCollider != null)
@@ -54,10 +47,12 @@ namespace UnityWrappers.GameMechanics.Combat
             }
             
             // Игнорируем коллизии с родительским объектом
+            if (ParentObj != null)
+            {
+                _parentCollider = ParentObj.GetComponent<Collider2D>();
+            }
             if (_bulletCollider != null && _parentCollider != null)
             {
-                // Applied only after the delay; with no parent collider the bullet can still hit
-                // its own shooter once enabled.
                 Physics2D.IgnoreCollision(_bulletCollider, _parentCollider, true);
             }
         }
