@@ -266,13 +266,17 @@ namespace UnityEngine
             AllObjects.Remove(obj);
         }
 
+        /// <summary>A scene that was never registered is refused with the engine's error.</summary>
+        internal static bool Known(string name)
+        {
+            if (Scenes.ContainsKey(name)) return true;
+            Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+            return false;
+        }
+
         internal static void Load(string name)
         {
-            if (!Scenes.TryGetValue(name, out var build))
-            {
-                Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
-                return;
-            }
+            if (!Known(name)) return;
             foreach (var go in SceneObjects().Where(g => g.transform._parent == null)) DestroyNow(go, true);
             foreach (var go in GameObjects.ToList()) DestroyNow(go, false);
             Coroutines.Clear();
@@ -283,7 +287,7 @@ namespace UnityEngine
             Loading = true;
             try
             {
-                build();
+                Scenes[name]();
             }
             finally
             {

@@ -179,16 +179,7 @@ namespace UnityEngine
                     SendAll(b, "OnCollisionEnter2D", new Collision2D { collider = a });
                 }
             }
-            foreach (var pair in _contacts.Where(p => !now.Contains(p)).ToList())
-            {
-                var (a, b) = pair;
-                bool gone = a._destroyed || b._destroyed;
-                if (!gone && (a.isTrigger || b.isTrigger))
-                {
-                    SendAll(a, "OnTriggerExit2D", b);
-                    SendAll(b, "OnTriggerExit2D", a);
-                }
-            }
+            foreach (var pair in _contacts.Where(p => !now.Contains(p)).ToList()) End(pair);
             _contacts.Clear();
             _contacts.UnionWith(now);
         }
@@ -199,12 +190,18 @@ namespace UnityEngine
             foreach (var pair in _contacts.Where(p => gone.Contains(p.Item1) || gone.Contains(p.Item2)).ToList())
             {
                 _contacts.Remove(pair);
-                var (a, b) = pair;
-                if (a.isTrigger || b.isTrigger)
-                {
-                    SendAll(a, "OnTriggerExit2D", b);
-                    SendAll(b, "OnTriggerExit2D", a);
-                }
+                End(pair);
+            }
+        }
+
+        /// <summary>An ended contact sends trigger exits to both sides; a collision end has no message here.</summary>
+        static void End((Collider2D, Collider2D) pair)
+        {
+            var (a, b) = pair;
+            if (a.isTrigger || b.isTrigger)
+            {
+                SendAll(a, "OnTriggerExit2D", b);
+                SendAll(b, "OnTriggerExit2D", a);
             }
         }
 

@@ -102,12 +102,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void LoadScene(string sceneName)
         {
-            if (!Engine.Scenes.ContainsKey(sceneName))
-            {
-                Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
-                return;
-            }
-            Engine.PendingScene = sceneName;
+            if (Engine.Known(sceneName)) Engine.PendingScene = sceneName;
         }
     }
 }
