@@ -61,6 +61,8 @@ public class DialogueWindowComponent : MonoBehaviour
         if (string.IsNullOrWhiteSpace(currentNode.nextNodeID) || currentNode.nextNodeID == "END")
         {
             Debug.Log($"End of dialogue reached. nextNodeID: '{currentNode.nextNodeID}'");
+            // Its end trigger has run, so CloseDialogue must not run it again.
+            currentNode = null;
             CloseDialogue();
             return;
         }
@@ -86,6 +88,7 @@ public class DialogueWindowComponent : MonoBehaviour
         if (string.IsNullOrWhiteSpace(selectedChoice.nextNodeID) || selectedChoice.nextNodeID == "END")
         {
             Debug.Log($"End of dialogue reached from choice. nextNodeID: '{selectedChoice.nextNodeID}'");
+            currentNode = null;
             CloseDialogue();
             return;
         }
@@ -132,7 +135,7 @@ public class DialogueWindowComponent : MonoBehaviour
     {
         // An unknown next ID arrives here as null and ends the dialogue, so the old text does not
         // stay on screen.
-        if (node == null) { CloseDialogue(); return; }
+        if (node == null) { currentNode = null; CloseDialogue(); return; }
         
         currentNode = node;
         currentNode.onNodeStart?.onTrigger?.Invoke();

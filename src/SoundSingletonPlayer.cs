@@ -109,13 +109,14 @@ public class SoundSingletonPlayer : MonoBehaviour
     // Управление громкостью
     public void SetVolume(float volume)
     {
-        // Clamped to 0..1. While muted, the source stays silent and only musicVolume is updated.
+        // Clamped to 0..1. While muted, the source stays silent and the new volume waits for
+        // the unmute.
         musicVolume = Mathf.Clamp01(volume);
+        currentVolume = musicVolume;
         
         if (!isMuted)
         {
             audioSource.volume = musicVolume;
-            currentVolume = musicVolume;
         }
         
         OnVolumeChanged?.Invoke(musicVolume);

@@ -40,7 +40,7 @@ public class UIBarScaler : MonoBehaviour
         if (targetGraphic == null)
             targetGraphic = GetComponent<Graphic>();
 
-        if (targetRect != null)
+        if (targetRect != null && maxWidth <= 0f)
         {
             // The full width is taken from the rect as first laid out; later widths are fractions
             // of it.
@@ -56,7 +56,10 @@ public class UIBarScaler : MonoBehaviour
 
     private void Update() 
     {
-        // Health is read every frame, overwriting values set through SetValue or SetValues.
+        // Health is read every frame, overwriting values set through SetValue or SetValues; a bar
+        // with no combatant keeps those values.
+        if (combatant == null)
+            return;
         currentValue = combatant.CurrentHealth;
         maxValue = combatant.MaxHealth;
 

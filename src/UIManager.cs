@@ -63,12 +63,11 @@ public class UIManager : MonoBehaviour
 
     private void DisableAllPanels()
     {
-        // The null-conditional operator here bypasses Unity's overloaded null check, so a
-        // destroyed but unassigned-from reference is still used.
-        _craftPanel?.gameObject.SetActive(false);
-        _inventoryWindowComponent?.gameObject.SetActive(false);
-        _dialogueWindowComponent?.gameObject.SetActive(false);
-        _equipInventoryWindow?.gameObject.SetActive(false);
+        // Unity's null check, not "?.", so an unassigned or destroyed panel is skipped.
+        if (_craftPanel != null) _craftPanel.gameObject.SetActive(false);
+        if (_inventoryWindowComponent != null) _inventoryWindowComponent.gameObject.SetActive(false);
+        if (_dialogueWindowComponent != null) _dialogueWindowComponent.gameObject.SetActive(false);
+        if (_equipInventoryWindow != null) _equipInventoryWindow.gameObject.SetActive(false);
     }
 
     public void ShowCraftUI()

@@ -104,6 +104,14 @@ namespace UnityEngine
             return Axis(0f, 1f, 0f, y) * Axis(1f, 0f, 0f, x) * Axis(0f, 0f, 1f, z);
         }
 
+        /// <summary>The angles in degrees, 0 to 360, that Euler turns back into this rotation.</summary>
+        public Vector3 eulerAngles => new Vector3(
+            Degrees(Math.Asin(Math.Clamp(2.0 * (w * x - y * z), -1.0, 1.0))),
+            Degrees(Math.Atan2(2.0 * (w * y + x * z), 1.0 - 2.0 * (x * x + y * y))),
+            Degrees(Math.Atan2(2.0 * (w * z + x * y), 1.0 - 2.0 * (x * x + z * z))));
+
+        static float Degrees(double radians) => (float)((radians * 180.0 / Math.PI + 360.0) % 360.0);
+
         static Quaternion Axis(float ax, float ay, float az, float degrees)
         {
             double half = degrees * Math.PI / 360.0;

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityWrapper.Entity;
 using UnityWrappers.GameMechanics.AI;
@@ -30,6 +31,10 @@ namespace Game.Tests
             Assert.True(Get<Animator>("Enemy").GetBool("IsTakingDamage"));
             Assert.Contains("Enemy отброшен с силой 5", Log.ToString());
             Assert.Equal(200f * 50f / 60f, BarWidth("EnemyHealthBar"), 1);
+            // The editor's revalidation keeps the bar's full width.
+            typeof(UIBarScaler).GetMethod("OnValidate", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Get<UIBarScaler>("EnemyHealthBar"), null);
+            Assert.Equal(200f * 50f / 60f, BarWidth("EnemyHealthBar"), 1);
             Host.Frames(8);
             Press("Fire1");
             Host.Frames(12);
@@ -52,6 +57,20 @@ namespace Game.Tests
             Assert.Equal(0f, BarWidth("EnemyHealthBar"));
             Assert.False(Get<Animator>("Enemy").GetBool("IsAlive"));
             Assert.Contains("AI остановлен", Log.ToString());
+
+            // Dead, it starts no new attack with the player beside it; a bar with no combatant
+            // keeps its values.
+            var bar = new GameObject("LooseBar", typeof(RectTransform));
+            ((RectTransform)bar.transform).sizeDelta = new Vector2(200f, 20f);
+            bar.AddComponent<UIBarScaler>().SetValues(1f, 4f);
+            for (int i = 0; i < 120; i++)
+            {
+                PlaceBeside("Enemy", -1.2f);
+                Host.Frames(1);
+            }
+            Assert.False(Get<EnemyAI>("Enemy").IsAttacking());
+            Assert.Equal(50f, BarWidth("LooseBar"), 1);
+            Assert.DoesNotContain("NullReferenceException", Log.ToString());
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using Core.Models;
 using ScriptableObjects.Models;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityWrapper.Player;
 using Xunit;
@@ -74,13 +75,20 @@ namespace Game.Tests
             LoadHub();
             var window = Get<DialogueWindowComponent>("DialogueWindow");
 
-            UIManager.Instance.ShowDialogueUI(Script(Ask(("a", "END"))));
+            // A node's end trigger runs once when the dialogue ends on it.
+            int ended = 0;
+            var end = new DialogueEventTrigger { onTrigger = new UnityEvent() };
+            end.onTrigger.AddListener(() => ended++);
+            var ask = Ask(("a", "END"));
+            ask.onNodeEnd = end;
+            UIManager.Instance.ShowDialogueUI(Script(ask));
             window.MakeChoice(3);
             Assert.True(Find("DialogueWindow").activeSelf);
             window.Continue();
             Assert.True(Find("DialogueWindow").activeSelf);
             window.MakeChoice(0);
             Assert.False(Find("DialogueWindow").activeSelf);
+            Assert.Equal(1, ended);
 
             foreach (var next in new[] { "", "nowhere" })
             {
@@ -90,11 +98,12 @@ namespace Game.Tests
             }
 
             // A node with no next ID waits for Continue, which then ends the dialogue.
-            UIManager.Instance.ShowDialogueUI(Script(new DialogueNote { nodeID = "only", text = "Hi" }));
+            UIManager.Instance.ShowDialogueUI(Script(new DialogueNote { nodeID = "only", text = "Hi", onNodeEnd = end }));
             Host.Frames(120);
             Assert.True(Find("DialogueWindow").activeSelf);
             window.Continue();
             Assert.False(Find("DialogueWindow").activeSelf);
+            Assert.Equal(2, ended);
         }
     }
 }

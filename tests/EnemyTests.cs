@@ -93,6 +93,14 @@ namespace Game.Tests
             Assert.True(Get<SpriteRenderer>("Player").enabled);
             Host.Frames(60);
             Assert.True(vision.HasTarget);
+
+            // Out of a short hide, the enemy takes the player back only after its stealth delay.
+            Press("Fire1");
+            Press("Fire1");
+            Host.Frames(10);
+            Assert.False(vision.HasTarget);
+            Host.Frames(30);
+            Assert.True(vision.HasTarget);
         }
 
         [Fact]

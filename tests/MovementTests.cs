@@ -121,6 +121,14 @@ namespace Game.Tests
             move.Move(new Vector2(0.5f, 0f), true);
             Assert.True(move.IsRunning);
             Assert.Equal(2.5f, move.TargetVelocity.x, 3);
+
+            // A dash begun without a transform goes by velocity, even when updated with one.
+            var body = new GameObject("Body").transform;
+            body.position = new Vector3(10f, 0f, 0f);
+            move.StartDash(Vector2.left);
+            move.UpdateTargetVelocity(body);
+            Assert.Equal(10f, body.position.x);
+            Assert.Equal(-25f, move.CurrentVelocity.x, 3);
         }
     }
 }

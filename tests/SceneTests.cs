@@ -44,7 +44,7 @@ namespace Game.Tests
             music.SetVolume(0.3f);
             Assert.Equal(0f, source.volume);
             music.ToggleMute();
-            Assert.Equal(1f, source.volume);
+            Assert.Equal(0.3f, source.volume);
 
             music.PauseBackgroundMusic();
             Assert.False(music.IsPlaying());

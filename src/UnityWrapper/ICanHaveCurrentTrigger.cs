@@ -8,6 +8,6 @@ namespace UnityWrapper
     public interface ICanHaveCurrentTrigger
     {
         void SetCurrentTrigger(ITrigger trigger);
-        void ClearCurrentTrigger();
+        void ClearCurrentTrigger(ITrigger trigger);
     }
 }

@@ -75,10 +75,8 @@ namespace Core.Devices
                     Debug.Log($"Устройство отключено: {device.displayName}");
                     DetectCurrentDevice();
                     StopVibration();
-                    // The DualSense reference is cleared on any removal, even if a DualSense stays
-                    // current. It is restored only by the next Added, Reconnected or Enabled
-                    // event.
-                    _dualsense = null;
+                    // The DualSense reference follows the pad that stays current, if any.
+                    UpdateDualSenseReference();
                     break;
             }
         }

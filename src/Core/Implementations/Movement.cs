@@ -48,6 +48,7 @@ public class Movement : IMove
     private AnimationCurve _dashCurve;
     private Vector2 _dashStartPosition;
     private Vector2 _dashEndPosition;
+    private bool _dashHasPath;
     private float _dashStartTime;
 
     public Movement(float speed, float runSpeed = 5f, float acceleration = 10f, float deceleration = 15f,
@@ -232,6 +233,7 @@ public class Movement : IMove
         _dashTimer = 0f;
         _lastDashTime = Time.time;
         _dashSpeed = _dashDistance / _dashDuration;
+        _dashHasPath = false;
 
         // Stop normal movement while dashing
         _currentDirection = Vector2.zero;
@@ -252,9 +254,9 @@ public class Movement : IMove
         _dashTimer += Time.deltaTime;
         float progress = Mathf.Clamp01(_dashTimer / _dashDuration);
         
-        // The curve path needs the start and end positions from the Transform overload of
-        // StartDash. A curve dash begun without a transform lerps between stale positions.
-        if (transform != null && _dashCurve != null)
+        // The curve path runs only for a dash whose start and end positions were recorded by the
+        // Transform overload of StartDash.
+        if (transform != null && _dashHasPath && _dashCurve != null)
         {
             // Use animation curve for the dash
             float curveValue = _dashCurve.Evaluate(progress);
@@ -362,6 +364,7 @@ public class Movement : IMove
         _dashTimer = 0f;
         _lastDashTime = Time.time;
         _dashStartTime = Time.time;
+        _dashHasPath = transform != null;
 
         if (transform != null)
         {

@@ -80,9 +80,9 @@ namespace UnityWrappers.LevelDesign
             // Убираем ссылку на триггер
             if (interactor is ICanHaveCurrentTrigger triggerOwner)
             {
-                // Clears whatever trigger the owner has, even if a trigger it entered later is now
-                // current, so overlapping triggers can leave it with none.
-                triggerOwner.ClearCurrentTrigger();
+                // Clears the owner's trigger only while it is this one, so a trigger entered later
+                // stays current.
+                triggerOwner.ClearCurrentTrigger(this);
             }
             
 

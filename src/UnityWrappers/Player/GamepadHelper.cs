@@ -16,23 +16,22 @@ namespace UnityWrappers.Player
             get
             {
                 UpdateCacheIfNeeded();
-                // Input.GetJoystickNames can keep an empty entry for an unplugged pad, so an empty
-                // first name counts as none.
+                // Input.GetJoystickNames can keep an empty entry for an unplugged pad, so only a
+                // named entry counts.
                 return _cachedJoystickNames != null && 
-                       _cachedJoystickNames.Length > 0 && 
-                       !string.IsNullOrEmpty(_cachedJoystickNames[0]);
+                       System.Array.Exists(_cachedJoystickNames, n => !string.IsNullOrEmpty(n));
             }
         }
         
         /// <summary>
-        /// Only the first pad is checked; matching is by lowercase substring, with the PS5 tests
-        /// before PS4 and Xbox.
+        /// Only the first named pad is checked; matching is by lowercase substring, with the PS5
+        /// tests before PS4 and Xbox.
         /// </summary>
         public static ControlDevicesEnum GetCurrentDeviceType()
         {
             if (!IsAnyGamepadConnected) return ControlDevicesEnum.PC;
             
-            string name = GetGamepadName(0).ToLower();
+            string name = System.Array.Find(_cachedJoystickNames, n => !string.IsNullOrEmpty(n)).ToLower();
 
             if (name.Contains("dualsense") || name.Contains("ps5"))
                 return ControlDevicesEnum.PS5;

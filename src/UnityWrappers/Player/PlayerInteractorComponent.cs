@@ -79,9 +79,11 @@ namespace UnityWrappers.Player
             _currentTrigger = trigger;
         }
         
-        public void ClearCurrentTrigger()
+        public void ClearCurrentTrigger(ITrigger trigger)
         {
-            _currentTrigger = null;
+            // Only the trigger that is still current is cleared.
+            if (_currentTrigger == trigger)
+                _currentTrigger = null;
         }
 
         public void SetInteractorState(AllEntityStates state)

@@ -313,9 +313,6 @@ namespace UnityWrappers.Player
             Vector2 moveDir = _move.CurrentVelocity.normalized;
             float dashProgress = _move.GetDashProgress();
 
-            if (moveDir.magnitude > 0.01f)
-                _lastDirection = moveDir;
-
             // Movement updates are held back during dash, attack and aim so they do not replace
             // those states.
             if (!isDashing && !_isAttacking && !_isAiming)
@@ -328,6 +325,10 @@ namespace UnityWrappers.Player
                 if (movementChanged)
                     _stateController.UpdateMovementState(isMoving, isRunning, currentSpeed, moveDir);
             }
+
+            // Kept after the comparison above, so a turn at the same speed counts as a change.
+            if (moveDir.magnitude > 0.01f)
+                _lastDirection = moveDir;
 
             // Dash progress is only pushed when it moves by more than 0.01, to keep updates few.
             if (isDashing != _lastIsDashing ||

@@ -11,8 +11,7 @@ namespace Assets.Scenes.Trash
         private void Update()
         {
             _rotation += 0.1f;
-            // The x and z arguments are quaternion components, not Euler angles.
-            transform.rotation = Quaternion.Euler(transform.rotation.x, _rotation, transform.rotation.z);
+            transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles.x, _rotation, transform.rotation.eulerAngles.z);
         }
     }
 }

@@ -314,7 +314,7 @@ namespace UnityWrappers.GameMechanics.AI
             
             // Если цель все еще в зоне атаки, начинаем новую атаку,
             // иначе переходим в преследование
-            if (_vision.HasTarget && _vision.DistanceToTarget <= _vision.GetAttackDistance())
+            if (_combatant.IsAlive && _vision.HasTarget && _vision.DistanceToTarget <= _vision.GetAttackDistance())
             {
                 if (_debugLog)
                 {

@@ -99,9 +99,8 @@ namespace UnityWrappers.GameMechanics.AI
         
         void FixedUpdate()
         {
-            // Relies on an EntityStateController being present; unlike elsewhere, it is not
-            // null-checked here.
-            if (_movement == null || _rigidbody == null || !_stateController.IsAlive)
+            // The EntityStateController is optional here, as elsewhere.
+            if (_movement == null || _rigidbody == null || (_stateController != null && !_stateController.IsAlive))
                 return;
             
             if (!_isPaused)

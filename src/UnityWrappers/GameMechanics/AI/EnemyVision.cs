@@ -132,9 +132,9 @@ namespace UnityWrappers.GameMechanics.AI
 
             if (newTarget != _target)
             {
-                // This branch runs only when newTarget differs from _target, so "newTarget ==
-                // _target" is false here and the delayed re-detection path is never taken from it.
-                if (_target != null && _isTargetStealthed && newTarget == _target)
+                // A target lost into stealth leaves _target empty with _isTargetStealthed set, so
+                // whoever appears next is taken only once the stealth delay has passed.
+                if (_target == null && _isTargetStealthed)
                 {
                     if (Time.time - _targetLostTime >= _stealthDetectionDelay)
                     {
@@ -152,7 +152,7 @@ namespace UnityWrappers.GameMechanics.AI
                     return;
                 }
 
-                SetNewTarget(newTarget, closestDistance, newTargetStealthed);
+                SetNewTarget(newTarget, closestDistance, newTarget == null ? CheckStealth(_target.gameObject) : newTargetStealthed);
             }
             else if (_target != null && _isTargetStealthed && !newTargetStealthed)
             {
