@@ -184,8 +184,6 @@ namespace UnityWrappers.GameMechanics.AI
         {
             if (_vision.HasTarget)
             {
-                float distance = _vision.DistanceToTarget;
-                
                 // ВАЖНО: Во время атаки НИКОГДА не двигаемся
                 // НЕ прерываем атаку из-за расстояния - атака должна доиграть
             }
@@ -248,7 +246,7 @@ namespace UnityWrappers.GameMechanics.AI
             yield return new WaitForSeconds(_attackWindupDuration);
             
             // 2. Проверяем, есть ли еще живая цель
-            bool stillInRange = false;
+            bool isTargetAlive = false;
             Combatant targetCombatant = null;
             // MaxValue only shows up in the log if the target vanished during windup.
             float finalDistance = float.MaxValue;
@@ -257,14 +255,14 @@ namespace UnityWrappers.GameMechanics.AI
             {
                 targetCombatant = _vision.Target.GetComponent<Combatant>();
                 finalDistance = _vision.DistanceToTarget;
-                // Despite the name, this checks only that the target is still alive, not its
-                // distance; a target that stepped out of range during windup is still struck.
-                stillInRange = targetCombatant != null && targetCombatant.IsAlive;
+                // Only life is checked, not distance; a target that stepped out of range during
+                // windup is still struck.
+                isTargetAlive = targetCombatant != null && targetCombatant.IsAlive;
             }
             
             // If the target died or lost its Combatant, the strike is skipped but recovery still
             // runs.
-            if (stillInRange)
+            if (isTargetAlive)
             {
                 // 3. Фаза активной атаки - движение все еще остановлено
                 SwitchToState(AIState.Attack);
