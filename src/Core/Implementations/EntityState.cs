@@ -80,7 +80,6 @@ namespace Core.Implementations
             IsDashing = false;
             IsAiming = false;
             IsTakingDamage = false;
-            IsTakingDamage = false;
             switch (action)
             {
                 case EntityAction.Walking:
