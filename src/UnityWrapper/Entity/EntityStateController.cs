@@ -13,7 +13,6 @@ namespace UnityWrapper.Entity
     {
         [SerializeField] private EntityState _state = new EntityState();
 
-        // === Существующие свойства (читают из _state) ===
         public bool IsMoving => _state.IsMoving;
         public bool IsRunning => _state.IsRunning;
         public bool IsJumping => _state.IsJumping;
@@ -32,7 +31,6 @@ namespace UnityWrapper.Entity
         public Vector2 DashDirection => _state.DashDirection;
         public Vector2 AimDirection => _state.AimDirection;
 
-        //  Добавляемые свойства для обратной совместимости
         public int CurrentAttackCombo { get; private set; }
         public float AttackProgress { get; private set; }
         public bool IsShooting { get; private set; }
